@@ -94,5 +94,25 @@ namespace SCR.Tests
 			File.WriteAllText(ini, "[scr]\nBackgroundColor=blue\n");
 			Assert.Equal(Color.Black, SCRApp.BackgroundColor);
 		}
+
+		[Fact]
+		public void ConfigureRequestAlertsWithIniName()
+		{
+			InstallProgram();
+			File.WriteAllText(Path.Combine(dir, "SCR.ini"), "[scr]\nName=Saver\n");
+			Assert.Equal(new[] { "Saver" }, Run("/c:123"));
+			Assert.False(File.Exists(Path.Combine(dir, "args")));
+		}
+
+		// Alert is titled with the name, Fatal with "SCR".
+		[Fact]
+		public void InstallChecksShowTheirBoxes()
+		{
+			Assert.Equal(new[] { name }, Run("/s"));
+			Install(Path.Combine(dir, "gone"));
+			Assert.Equal(new[] { "SCR" }, Run("/s"));
+			Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\" + name);
+			Assert.Equal(new[] { "SCR" }, Run("/s"));
+		}
 	}
 }
