@@ -114,5 +114,31 @@ namespace SCR.Tests
 			Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\" + name);
 			Assert.Equal(new[] { "SCR" }, Run("/s"));
 		}
+
+		[Fact]
+		public void PreviewDrawsImageUntilPanelHides()
+		{
+			using (Form form = new Form())
+			using (Bitmap png = new Bitmap(40, 30))
+			using (Bitmap shot = new Bitmap(1, 1))
+			using (Timer timer = new Timer())
+			{
+				Panel panel = new Panel();
+				form.Controls.Add(panel);
+				form.Show();
+				Graphics.FromImage(png).Clear(Color.Red);
+				png.Save(Path.Combine(dir, "preview.png"), System.Drawing.Imaging.ImageFormat.Png);
+				timer.Interval = 1000;
+				timer.Tick += delegate
+				{
+					timer.Stop();
+					Graphics.FromImage(shot).CopyFromScreen(panel.PointToScreen(new Point(5, 5)), Point.Empty, shot.Size);
+					panel.Hide();
+				};
+				timer.Start();
+				EntryPoint.Main(new[] { "/p", panel.Handle.ToString() });
+				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(0, 0).ToArgb());
+			}
+		}
 	}
 }
